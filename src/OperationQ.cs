@@ -199,7 +199,7 @@ namespace TeldaRel
                                     tmpIten = new SubItem();
                                     tmpIten.AddressType = sItem.AddressType;
                                     tmpIten.AddressNumber = sItem.AddressNumber + 1;
-                                    tmpIten.Address = tmpIten.AddressType + tmpIten.AddressNumber;
+                                    tmpIten.Address = tmpIten.AddressType + tmpIten.AddressNumber.ToString("00000");
                                     tmpIten.ItemByte = 2;
 
                                     tmpIten.ItemType = item.ItemType;
@@ -323,16 +323,16 @@ namespace TeldaRel
                             }
                             else
                             {
-                                // Nothing is left to read, so the flags are cleared. The switch to
-                                // the write phase happens in Operation_Complete when the last read
-                                // reply leaves nothing pending, so isReadOrWrite is not changed
-                                // here.
+                                // Nothing is left to read, so the read phase ends here as it does
+                                // in Operation_Complete after the last read reply: items without
+                                // WriteFlag are marked done and the cycle goes to the write phase.
                                 foreach (var item in ServerItems)
                                 {
                                     SubItem sItem = item;
-                                    sItem.OperationFlag = 0;
+                                    sItem.OperationFlag = sItem.WriteFlag ? 0 : 1;
                                     sItem.OperationLength = 0;
                                 }
+                                isReadOrWrite = !isReadOrWrite;
 
                                 if (!bWork.IsBusy)
                                 {
@@ -450,8 +450,8 @@ namespace TeldaRel
                     else
                     {
                         ArrayList array = new ArrayList();
-                        array.Add(string.Format("ServerItems Length:{0}", ServerItems.Count));
-                        Log.GetIns().WriteReadmeLog(array, Log.LogType.TEST, "Items", ServerItem.Name);
+                        array.Add(string.Format("ServerItems Length:{0}", 0));
+                        Log.GetIns().WriteReadmeLog(array, Log.LogType.TEST, "Items", ServerItem == null ? "" : ServerItem.Name);
                     }
                 }
             }
@@ -746,8 +746,6 @@ namespace TeldaRel
             {
                 Log.GetIns().WriteErrorLog(new Exception() { Source = "返回超时" }, Log.LogType.TEST, "", ServerItem.Name);
 
-                List<SubItem> lisstItems = new List<SubItem>();
-                
                 foreach (SubItem sItem in ServerItems)
                 {
                     sItem.OperationFlag = 0;
@@ -760,6 +758,7 @@ namespace TeldaRel
                         {
                             sItem.Value = 0;
                             sItem.ReadValue = 0;
+                            List<SubItem> lisstItems = new List<SubItem>();
                             lisstItems.Add(new SubItem { Path = sItem.Path, ReadValue = 0, Value = 0 } );
 
                             if (OperationCompleteTEvent != null)
@@ -908,9 +907,10 @@ namespace TeldaRel
                                                     // The ASCII bytes become hex and are split into
                                                     // four-digit words, one per word of the Path in
                                                     // PathSort order. Example: "AB" → "4142" → one word.
-                                                    // Only whole words are kept, so an odd number of
-                                                    // characters loses the last one, and characters
-                                                    // beyond the Path's word count are dropped.
+                                                    // Zero digits fill the hex up to the Path's word
+                                                    // count, so an odd last character and the unused
+                                                    // words are written too; characters beyond the
+                                                    // Path's word count are dropped.
                                                     // ASCIIEncoding turns non-ASCII characters into '?'.
                                                     byte[] arryByte = new System.Text.ASCIIEncoding().GetBytes(strValue);
                                                     System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
@@ -919,7 +919,7 @@ namespace TeldaRel
                                                         stringBuilder.AppendFormat("{0:X2}", arryByte[index]);
                                                     }
                                                     //wordSize 包含多少个word块
-                                                    Match[] matchString = Regex.Matches(stringBuilder.ToString(), string.Format(@"\w{1}{0}{2}", 4, "{", "}")).Cast<Match>().ToArray();
+                                                    Match[] matchString = Regex.Matches(stringBuilder.ToString().PadRight(ServerItems.Count(sItem1 => sItem1.Path == sItem.Path) * 4, '0'), string.Format(@"\w{1}{0}{2}", 4, "{", "}")).Cast<Match>().ToArray();
                                                     List<SubItem> sslistItems = ServerItems.OrderBy(sItem1 => sItem1.PathSort).Where(sItem1 => sItem1.Path == sItem.Path).ToList();
                                                     if (sslistItems != null)
                                                     {
@@ -1993,7 +1993,7 @@ namespace TeldaRel
                 {
                     if (StartItem.AddressType == "CN")
                     {
-                        Valuess2 = BitConverter.GetBytes(Convert.ToInt32(strValues[i].ToString(), 16));
+                        Valuess2 = BitConverter.GetBytes(Convert.ToInt16(strValues[i].ToString(), 16));
                         Valuess.AddRange(Valuess2);
                     }
                     else

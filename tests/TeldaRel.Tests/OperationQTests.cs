@@ -93,7 +93,7 @@ namespace TeldaRel.Tests
             Assert.Contains("Path:P.X1F,Name:X1F,Address:X00031,", log);
             Assert.Contains("Address:ZR00016,", log);
             Assert.Contains("Address:D00100,PathSort:0,", log);
-            Assert.Contains("Address:D101,PathSort:1,", log);
+            Assert.Contains("Address:D00101,PathSort:1,", log);
             Assert.Contains("ServerItems Length:4", log);
             Assert.Equal(operation.ID, device.ID);
         }
@@ -124,14 +124,14 @@ namespace TeldaRel.Tests
         [Fact]
         public void WriteRunReachesMemoryAndConfirmsEachPathOnce()
         {
-            OperationQ operation = Start(new string[0], new List<Item> { Bit("M5"), Word("D10"), Word("D100", "Int32", 2), Word("R500", "String") });
+            OperationQ operation = Start(new[] { "R601=5A5A" }, new List<Item> { Bit("M5"), Word("D10"), Word("D100", "Int32", 2), Word("R500", "String"), Word("CN10", "Int32", 2), Word("R600", "String", 2) });
             Assert.True(WaitFor(() => Count(true, "P.D100") > 0));
 
-            operation.WriteRun(Values(("P.D100", 305419896), ("P.D10", (short)7), ("P.R500", "AB"), ("P.M5", true)));
+            operation.WriteRun(Values(("P.D100", 305419896), ("P.D10", (short)7), ("P.R500", "AB"), ("P.M5", true), ("P.CN10", 305419896), ("P.R600", "ABC")));
 
-            string[] paths = { "P.D100", "P.D10", "P.R500", "P.M5" };
+            string[] paths = { "P.D100", "P.D10", "P.R500", "P.M5", "P.CN10", "P.R600" };
             Assert.True(WaitFor(() => paths.All(path => Count(false, path) > 0)));
-            Assert.Equal(new ushort[] { 0x5678, 0x1234, 7, 0x4142, 1 }, new[] { "D100", "D101", "D10", "R500", "M5" }.Select(name => plc[name]));
+            Assert.Equal(new ushort[] { 0x5678, 0x1234, 7, 0x4142, 1, 0x5678, 0x1234, 0x4142, 0x4300 }, new[] { "D100", "D101", "D10", "R500", "M5", "CN10", "CN11", "R600", "R601" }.Select(name => plc[name]));
             int polled = Count(true, "P.D10");
             Assert.True(WaitFor(() => Count(true, "P.D10") >= polled + 2));
             Assert.All(paths, path => Assert.Equal(1, Count(false, path)));
@@ -156,6 +156,18 @@ namespace TeldaRel.Tests
         #endregion
 
         #region Rules
+
+        [Fact]
+        public void WriteIsSentWhenNothingIsLeftToRead()
+        {
+            OperationQ operation = Start(new string[0], new List<Item> { Word("D20", "Int16", 1, false) });
+            Assert.True(WaitFor(() => Count(true, "P.D20") == 1));
+
+            operation.WriteRun(Values(("P.D20", (short)7)));
+
+            Assert.True(WaitFor(() => Count(false, "P.D20") == 1));
+            Assert.Equal(7, plc["D20"]);
+        }
 
         [Fact]
         public void HexAddressThatDoesNotParseEndsItsGroup()
