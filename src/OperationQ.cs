@@ -995,7 +995,7 @@ namespace TeldaRel
 
         #region 按位读视图
         /// <summary>生成QSoft(Q/QnA)系列PLC基本帧格式的6个表的读单个单位的Bit地址的报文</summary>
-        private byte[] BuildReadBit(Operation.NetWork.NetServer netServer,SubItem StartItem,out int Length,int ddd)
+        private byte[] BuildReadBit(Operation.NetWork.NetServer netServer,SubItem StartItem,out int Length,int smallBatch)
         {
             // Same frame and range cuts as the three-argument overload below, but with at most 256
             // points per batch. OperationAddress calls the three-argument overload.
@@ -1127,26 +1127,24 @@ namespace TeldaRel
                 // Same fixed part as in the three-argument overload below.
                 byte[] packData = new byte[] { 0x50, 0, 0, 0xFF, 0xFF, 0x3, 0, 0xC, 0, 0x10, 0, 0x1, 0x04, 0x1, 0 };
 
-                string AddressNumber = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
-                Match[] Residss = Regex.Matches(AddressNumber, string.Format(@"\w{1}{0}{2}", 2, "{", "}")).Cast<Match>().ToArray();
-                byte[] ResidBytess = new byte[Residss.Length];
-                for (int ssi = 0; ssi < Residss.Length; ssi++)
+                string AddressHex = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
+                Match[] AddressPairs = Regex.Matches(AddressHex, @"\w{2}").Cast<Match>().ToArray();
+                byte[] AddressBytes = new byte[AddressPairs.Length];
+                for (int i = 0; i < AddressPairs.Length; i++)
                 {
-                    ResidBytess[ssi] = (byte)Convert.ToInt32(Residss[ssi].ToString(), 16);
+                    AddressBytes[i] = (byte)Convert.ToInt32(AddressPairs[i].ToString(), 16);
                 }
-                Array.Reverse(ResidBytess);
+                Array.Reverse(AddressBytes);
 
-                byte Value;
-                int I2 = (int)Enum.Parse(typeof(QSoftElementEnum), StartItem.AddressType);
-                Value = (byte)I2;
+                byte DeviceCode = (byte)Enum.Parse<QSoftElementEnum>(StartItem.AddressType);
 
-                byte[] Residss1 = BitConverter.GetBytes(short.Parse(StartItem.OperationLength.ToString()));
+                byte[] OperationLengthBytes = BitConverter.GetBytes(Convert.ToInt16(StartItem.OperationLength));
 
-                byte[] oPackData = new byte[packData.Length + ResidBytess.Length + 1 + Residss1.Length];
+                byte[] oPackData = new byte[packData.Length + AddressBytes.Length + 1 + OperationLengthBytes.Length];
                 packData.CopyTo(oPackData, 0);
-                ResidBytess.CopyTo(oPackData, packData.Length);
-                oPackData[packData.Length + ResidBytess.Length] = Value;
-                Residss1.CopyTo(oPackData, packData.Length + ResidBytess.Length + 1);
+                AddressBytes.CopyTo(oPackData, packData.Length);
+                oPackData[packData.Length + AddressBytes.Length] = DeviceCode;
+                OperationLengthBytes.CopyTo(oPackData, packData.Length + AddressBytes.Length + 1);
 
                 Length = (int)Math.Ceiling((double)StartItem.OperationLength / 2) + 11;
                 return oPackData;
@@ -1304,34 +1302,32 @@ namespace TeldaRel
                 byte[] packData = new byte[] { 0x50, 0, 0, 0xFF, 0xFF, 0x3, 0, 0xC, 0, 0x10, 0, 0x1, 0x04, 0x1, 0 };
 
                 // The start address goes out as three bytes, low byte first. The number is padded
-                // to six hex digits, split into pairs by the regex "\w{2}" (which is what the
-                // string.Format produces), and the pairs are reversed. Example: 1000 → "0003E8" →
-                // E8 03 00. This layout holds only for numbers up to 0xFFFFFF.
-                string AddressNumber = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
-                Match[] Residss = Regex.Matches(AddressNumber, string.Format(@"\w{1}{0}{2}", 2, "{", "}")).Cast<Match>().ToArray();
-                byte[] ResidBytess = new byte[Residss.Length];
-                for (int ssi = 0; ssi < Residss.Length; ssi++)
+                // to six hex digits, split into pairs by the regex "\w{2}", and the pairs are
+                // reversed. Example: 1000 → "0003E8" → E8 03 00. This layout holds only for
+                // numbers up to 0xFFFFFF.
+                string AddressHex = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
+                Match[] AddressPairs = Regex.Matches(AddressHex, @"\w{2}").Cast<Match>().ToArray();
+                byte[] AddressBytes = new byte[AddressPairs.Length];
+                for (int i = 0; i < AddressPairs.Length; i++)
                 {
-                    ResidBytess[ssi] = (byte)Convert.ToInt32(Residss[ssi].ToString(), 16);
+                    AddressBytes[i] = (byte)Convert.ToInt32(AddressPairs[i].ToString(), 16);
                 }
-                Array.Reverse(ResidBytess);
+                Array.Reverse(AddressBytes);
 
-                byte Value;
                 // The device code is the QSoftElementEnum value whose name equals AddressType. A
                 // type with no such name makes Enum.Parse throw, and the catch returns an empty
                 // frame with Length 2.
-                int I2 = (int)Enum.Parse(typeof(QSoftElementEnum), StartItem.AddressType);
-                Value = (byte)I2;
+                byte DeviceCode = (byte)Enum.Parse<QSoftElementEnum>(StartItem.AddressType);
 
                 // Point count as two bytes, low byte first on a little-endian machine. Example:
                 // 1792 = 0x700 → 00 07.
-                byte[] Residss1 = BitConverter.GetBytes(short.Parse(StartItem.OperationLength.ToString()));
+                byte[] OperationLengthBytes = BitConverter.GetBytes(Convert.ToInt16(StartItem.OperationLength));
 
-                byte[] oPackData = new byte[packData.Length + ResidBytess.Length + 1 + Residss1.Length];
+                byte[] oPackData = new byte[packData.Length + AddressBytes.Length + 1 + OperationLengthBytes.Length];
                 packData.CopyTo(oPackData, 0);
-                ResidBytess.CopyTo(oPackData, packData.Length);
-                oPackData[packData.Length + ResidBytess.Length] = Value;
-                Residss1.CopyTo(oPackData, packData.Length + ResidBytess.Length + 1);
+                AddressBytes.CopyTo(oPackData, packData.Length);
+                oPackData[packData.Length + AddressBytes.Length] = DeviceCode;
+                OperationLengthBytes.CopyTo(oPackData, packData.Length + AddressBytes.Length + 1);
 
                 // Size of a full reply. ReturnReadBit reads data from offset 11, and each reply
                 // byte carries two points as hex digits, so an odd count rounds up. Example: 1792
@@ -1405,7 +1401,7 @@ namespace TeldaRel
 
         #region 字读视图
         /// <summary>生成QSoft(Q/QnA)系列PLC基本帧格式的6个表的读单个单位的BYTE的报文</summary>
-        private byte[] BuildReadByte(Operation.NetWork.NetServer netServer, SubItem StartItem, out int Length, int sss)
+        private byte[] BuildReadByte(Operation.NetWork.NetServer netServer, SubItem StartItem, out int Length, int smallBatch)
         {
             // Same as the three-argument overload below, but with at most 64 words per batch.
             try
@@ -1526,26 +1522,24 @@ namespace TeldaRel
 
                 byte[] packData = new byte[] { 0x50, 0, 0, 0xFF, 0xFF, 0x3, 0, 0xC, 0, 0x10, 0, 0x1, 0x04, 0x0, 0 };
 
-                string AddressNumber = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
-                Match[] Residss = Regex.Matches(AddressNumber, string.Format(@"\w{1}{0}{2}", 2, "{", "}")).Cast<Match>().ToArray();
-                byte[] ResidBytess = new byte[Residss.Length];
-                for (int ssi = 0; ssi < Residss.Length; ssi++)
+                string AddressHex = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
+                Match[] AddressPairs = Regex.Matches(AddressHex, @"\w{2}").Cast<Match>().ToArray();
+                byte[] AddressBytes = new byte[AddressPairs.Length];
+                for (int i = 0; i < AddressPairs.Length; i++)
                 {
-                    ResidBytess[ssi] = (byte)Convert.ToInt32(Residss[ssi].ToString(), 16);
+                    AddressBytes[i] = (byte)Convert.ToInt32(AddressPairs[i].ToString(), 16);
                 }
-                Array.Reverse(ResidBytess);
+                Array.Reverse(AddressBytes);
 
-                byte Value;
-                int I2 = (int)Enum.Parse(typeof(QSoftElementEnum), StartItem.AddressType);
-                Value = (byte)I2;
+                byte DeviceCode = (byte)Enum.Parse<QSoftElementEnum>(StartItem.AddressType);
 
-                byte[] Residss1 = BitConverter.GetBytes(short.Parse(StartItem.OperationLength.ToString()));
+                byte[] OperationLengthBytes = BitConverter.GetBytes(Convert.ToInt16(StartItem.OperationLength));
 
-                byte[] oPackData = new byte[packData.Length + ResidBytess.Length + 1 + Residss1.Length];
+                byte[] oPackData = new byte[packData.Length + AddressBytes.Length + 1 + OperationLengthBytes.Length];
                 packData.CopyTo(oPackData, 0);
-                ResidBytess.CopyTo(oPackData, packData.Length);
-                oPackData[packData.Length + ResidBytess.Length] = Value;
-                Residss1.CopyTo(oPackData, packData.Length + ResidBytess.Length + 1);
+                AddressBytes.CopyTo(oPackData, packData.Length);
+                oPackData[packData.Length + AddressBytes.Length] = DeviceCode;
+                OperationLengthBytes.CopyTo(oPackData, packData.Length + AddressBytes.Length + 1);
 
                 Length = StartItem.OperationLength * 2 + 11;
                 return oPackData;
@@ -1684,26 +1678,24 @@ namespace TeldaRel
                 // Same fixed part as the bit read, except the byte after 0x04, which is 0 here.
                 byte[] packData = new byte[] { 0x50, 0, 0, 0xFF, 0xFF, 0x3, 0, 0xC, 0, 0x10, 0, 0x1, 0x04, 0x0, 0 };
 
-                string AddressNumber = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
-                Match[] Residss = Regex.Matches(AddressNumber, string.Format(@"\w{1}{0}{2}", 2, "{", "}")).Cast<Match>().ToArray();
-                byte[] ResidBytess = new byte[Residss.Length];
-                for (int ssi = 0; ssi < Residss.Length; ssi++)
+                string AddressHex = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
+                Match[] AddressPairs = Regex.Matches(AddressHex, @"\w{2}").Cast<Match>().ToArray();
+                byte[] AddressBytes = new byte[AddressPairs.Length];
+                for (int i = 0; i < AddressPairs.Length; i++)
                 {
-                    ResidBytess[ssi] = (byte)Convert.ToInt32(Residss[ssi].ToString(), 16);
+                    AddressBytes[i] = (byte)Convert.ToInt32(AddressPairs[i].ToString(), 16);
                 }
-                Array.Reverse(ResidBytess);
+                Array.Reverse(AddressBytes);
 
-                byte Value;
-                int I2 = (int)Enum.Parse(typeof(QSoftElementEnum), StartItem.AddressType);
-                Value = (byte)I2;
+                byte DeviceCode = (byte)Enum.Parse<QSoftElementEnum>(StartItem.AddressType);
 
-                byte[] Residss1 = BitConverter.GetBytes(short.Parse(StartItem.OperationLength.ToString()));
+                byte[] OperationLengthBytes = BitConverter.GetBytes(Convert.ToInt16(StartItem.OperationLength));
 
-                byte[] oPackData = new byte[packData.Length + ResidBytess.Length + 1 + Residss1.Length];
+                byte[] oPackData = new byte[packData.Length + AddressBytes.Length + 1 + OperationLengthBytes.Length];
                 packData.CopyTo(oPackData, 0);
-                ResidBytess.CopyTo(oPackData, packData.Length);
-                oPackData[packData.Length + ResidBytess.Length] = Value;
-                Residss1.CopyTo(oPackData, packData.Length + ResidBytess.Length + 1);
+                AddressBytes.CopyTo(oPackData, packData.Length);
+                oPackData[packData.Length + AddressBytes.Length] = DeviceCode;
+                OperationLengthBytes.CopyTo(oPackData, packData.Length + AddressBytes.Length + 1);
 
                 // Reply size for a word read: the 11-byte front part plus two bytes per word.
                 // Example: 480 words → 971; 64 words → 139.
@@ -1732,10 +1724,10 @@ namespace TeldaRel
                         string mValue = Regex.Replace(BitConverter.ToString(recdata, 11), "-", "");
 
                         //wordSize 包含多少个word块
-                        Match[] matchString = Regex.Matches(mValue, string.Format(@"\w{1}{0}{2}", 4, "{", "}")).Cast<Match>().ToArray();
+                        Match[] words = Regex.Matches(mValue, @"\w{4}").Cast<Match>().ToArray();
                         
                         //第11位开始为返回的数据
-                        for (int i = 0; i < matchString.Length; i++)
+                        for (int i = 0; i < words.Length; i++)
                         {
                             SubItem Item = new SubItem();
                             Item.AddressType = StartItem.AddressType;
@@ -1744,8 +1736,8 @@ namespace TeldaRel
                             // Swaps the two bytes of each word on a little-endian machine, so the
                             // stored value reads high byte first. Example: reply bytes 34 12 →
                             // "3412" → 0x3412 → 12 34 → "1234".
-                            byte[] r = BitConverter.GetBytes(Convert.ToUInt16(matchString[i].ToString(), 16));
-                            Item.Value = Regex.Replace(BitConverter.ToString(r), "-", "");
+                            byte[] wordBytes = BitConverter.GetBytes(Convert.ToUInt16(words[i].ToString(), 16));
+                            Item.Value = Regex.Replace(BitConverter.ToString(wordBytes), "-", "");
                             listItem.Add(Item);
                         }
                     }
@@ -1804,52 +1796,48 @@ namespace TeldaRel
                 byte[] packData = new byte[] { 0x50, 0, 0, 0xFF, 0xFF, 0x3, 0, };
                 // Write frames put a computed two-byte length after the seven fixed bytes. This is
                 // followed by these six bytes, a one-byte point count, and five bytes per point.
-                // Written as 0x0002 in a byte array, this is just the byte 2.
-                byte[] dataPart = new byte[] { 0x10, 0, 0x0002, 0x14, 0x1, 0x00 };
+                byte[] dataPart = new byte[] { 0x10, 0, 0x2, 0x14, 0x1, 0x00 };
 
                 List<byte> listBy = new List<byte>();
                 // Counts the bytes after this field: 6 in dataPart, 1 for the point count, and 5
                 // per point (three address bytes, the device code and the value). Example: 94
                 // points → 94 × 5 + 7 = 477.
-                byte[] Length2 = BitConverter.GetBytes(short.Parse((netCallBack.ItemValues.Count * 5 + 7).ToString()));
+                byte[] DataLengthBytes = BitConverter.GetBytes(Convert.ToInt16(netCallBack.ItemValues.Count * 5 + 7));
 
                 listBy.AddRange(packData);
-                listBy.AddRange(Length2);
+                listBy.AddRange(DataLengthBytes);
                 listBy.AddRange(dataPart);
 
                 // The point count is a single byte. OperationAddress caps a bit batch at 94
                 // points, which keeps it under 255.
-                byte NetCount = (byte)netCallBack.ItemValues.Count;
-                List<byte> ResidIn = new List<byte>();
+                byte PointCount = (byte)netCallBack.ItemValues.Count;
+                List<byte> PointBytes = new List<byte>();
                 foreach (SubItem item in netCallBack.ItemValues)
                 {
-                    string AddressNumber = Convert.ToString(item.AddressNumber, 16).PadLeft(6, '0');
-                    Match[] Residss = Regex.Matches(AddressNumber, string.Format(@"\w{1}{0}{2}", 2, "{", "}")).Cast<Match>().ToArray();
-                    byte[] ResidBytess = new byte[Residss.Length];
-                    for (int ssi = 0; ssi < Residss.Length; ssi++)
+                    string AddressHex = Convert.ToString(item.AddressNumber, 16).PadLeft(6, '0');
+                    Match[] AddressPairs = Regex.Matches(AddressHex, @"\w{2}").Cast<Match>().ToArray();
+                    byte[] AddressBytes = new byte[AddressPairs.Length];
+                    for (int i = 0; i < AddressPairs.Length; i++)
                     {
-                        ResidBytess[ssi] = (byte)Convert.ToInt32(Residss[ssi].ToString(), 16);
+                        AddressBytes[i] = (byte)Convert.ToInt32(AddressPairs[i].ToString(), 16);
                     }
-                    Array.Reverse(ResidBytess);
+                    Array.Reverse(AddressBytes);
 
-                    byte Value;
-                    int I2 = (int)Enum.Parse(typeof(QSoftElementEnum), item.AddressType);
-                    Value = (byte)I2;
+                    byte DeviceCode = (byte)Enum.Parse<QSoftElementEnum>(item.AddressType);
 
-                    byte Value1;
                     // Values arrive here as 0 or 1, set in OperationAddress, and stay 0 or 1 when
                     // parsed as hex.
-                    Value1 = (byte)Convert.ToInt32(item.Value.ToString(), 16);
+                    byte BitValue = (byte)Convert.ToInt32(item.Value.ToString(), 16);
 
-                    ResidIn.AddRange(ResidBytess);
-                    ResidIn.Add(Value);
-                    ResidIn.Add(Value1);
+                    PointBytes.AddRange(AddressBytes);
+                    PointBytes.Add(DeviceCode);
+                    PointBytes.Add(BitValue);
                 }
 
-                byte[] packData2 = new byte[listBy.Count + 1 + ResidIn.Count];
+                byte[] packData2 = new byte[listBy.Count + 1 + PointBytes.Count];
                 listBy.CopyTo(packData2, 0);
-                packData2[listBy.Count] = NetCount;
-                ResidIn.CopyTo(packData2, listBy.Count + 1);
+                packData2[listBy.Count] = PointCount;
+                PointBytes.CopyTo(packData2, listBy.Count + 1);
 
                 // Write replies carry no data, only the 11 bytes the reply parsers check.
                 Length = 11; return packData2;
@@ -1961,56 +1949,44 @@ namespace TeldaRel
                 // Counts the bytes after this field: 6 in dataPart, 3 for the address, 1 for the
                 // device code, 2 for the word count, and 2 per word. Example: 3 words → 3 × 2 + 12
                 // = 18.
-                byte[] Length2 = BitConverter.GetBytes(short.Parse((netCallBack.ItemValues.Count * 2 + 12).ToString()));
+                byte[] DataLengthBytes = BitConverter.GetBytes(Convert.ToInt16(netCallBack.ItemValues.Count * 2 + 12));
                 
                 listBy.AddRange(packData);
-                listBy.AddRange(Length2);
+                listBy.AddRange(DataLengthBytes);
                 listBy.AddRange(dataPart);
 
-                byte[] WordSizeAddress = BitConverter.GetBytes(short.Parse(netCallBack.ItemValues.Count.ToString()));
+                byte[] WordCountBytes = BitConverter.GetBytes(Convert.ToInt16(netCallBack.ItemValues.Count));
 
                 // Uses the StartItem field. OperationAddress sets it to the same item as
                 // netCallBack.StartItem just before this call, and the two must stay the same.
-                string AddressNumber = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
-                Match[] Residss = Regex.Matches(AddressNumber, string.Format(@"\w{1}{0}{2}", 2, "{", "}")).Cast<Match>().ToArray();
-                byte[] ResidBytess = new byte[Residss.Length];
-                for (int ssi = 0; ssi < Residss.Length; ssi++)
+                string AddressHex = Convert.ToString(StartItem.AddressNumber, 16).PadLeft(6, '0');
+                Match[] AddressPairs = Regex.Matches(AddressHex, @"\w{2}").Cast<Match>().ToArray();
+                byte[] AddressBytes = new byte[AddressPairs.Length];
+                for (int i = 0; i < AddressPairs.Length; i++)
                 {
-                    ResidBytess[ssi] = (byte)Convert.ToInt32(Residss[ssi].ToString(), 16);
+                    AddressBytes[i] = (byte)Convert.ToInt32(AddressPairs[i].ToString(), 16);
                 }
-                Array.Reverse(ResidBytess);
+                Array.Reverse(AddressBytes);
 
-                byte Value;
-                int I2 = (int)Enum.Parse(typeof(QSoftElementEnum), StartItem.AddressType);
-                Value = (byte)I2;
+                byte DeviceCode = (byte)Enum.Parse<QSoftElementEnum>(StartItem.AddressType);
 
                 // Each value is a four-digit hex word string, or a Match set by WriteRun, whose
                 // ToString gives the matched text.
                 string[] strValues = netCallBack.ItemValues.Select(v => v.Value.ToString()).ToArray();
-                List<byte> Valuess = new List<byte>();
-                byte[] Valuess2;
+                List<byte> WordBytes = new List<byte>();
                 for (int i = 0; i < strValues.Length; i++)
                 {
-                    if (StartItem.AddressType == "CN")
-                    {
-                        Valuess2 = BitConverter.GetBytes(Convert.ToInt16(strValues[i].ToString(), 16));
-                        Valuess.AddRange(Valuess2);
-                    }
-                    else
-                    {
-                        // Hex word to two bytes, low byte first: "1234" → 34 12. Convert.ToInt16
-                        // with base 16 takes "FFFF" as −1, so the whole 16-bit range fits.
-                        Valuess2 = BitConverter.GetBytes(Convert.ToInt16(strValues[i].ToString(), 16));
-                        Valuess.AddRange(Valuess2);
-                    }
+                    // Hex word to two bytes, low byte first: "1234" → 34 12. Convert.ToInt16
+                    // with base 16 takes "FFFF" as −1, so the whole 16-bit range fits.
+                    WordBytes.AddRange(BitConverter.GetBytes(Convert.ToInt16(strValues[i], 16)));
                 }
 
-                Byte[] packData2 = new Byte[listBy.Count + ResidBytess.Length + 1 + WordSizeAddress.Length + Valuess.Count];
+                Byte[] packData2 = new Byte[listBy.Count + AddressBytes.Length + 1 + WordCountBytes.Length + WordBytes.Count];
                 listBy.CopyTo(packData2, 0);
-                ResidBytess.CopyTo(packData2, listBy.Count);
-                packData2[listBy.Count + ResidBytess.Length] = Value;
-                WordSizeAddress.CopyTo(packData2, listBy.Count + ResidBytess.Length + 1);
-                Valuess.CopyTo(packData2, listBy.Count + ResidBytess.Length + 1 + WordSizeAddress.Length);
+                AddressBytes.CopyTo(packData2, listBy.Count);
+                packData2[listBy.Count + AddressBytes.Length] = DeviceCode;
+                WordCountBytes.CopyTo(packData2, listBy.Count + AddressBytes.Length + 1);
+                WordBytes.CopyTo(packData2, listBy.Count + AddressBytes.Length + 1 + WordCountBytes.Length);
 
                 Length = 11; return packData2;
             }
