@@ -138,16 +138,16 @@ namespace TeldaRel
                                 // numbers are hex, and all others are decimal. Examples: "X1F" →
                                 // X, 31, "X00031"; "D100" → D, 100, "D00100"; "ZR10" → ZR, 16,
                                 // "ZR00016".
-                                string txc = (item.Address != null && item.Address.Length > 1) ? item.Address.Substring(0, 1) : "";
-                                if (txc == "T" || txc == "C" || txc == "Z")
+                                string firstLetter = (item.Address != null && item.Address.Length > 1) ? item.Address.Substring(0, 1) : "";
+                                if (firstLetter == "T" || firstLetter == "C" || firstLetter == "Z")
                                 {
                                     sItem.AddressType = item.Address != null && item.Address.Length > 2 ? item.Address.Substring(0, 2) : "";
                                     if (sItem.AddressType == "ZR")
                                     {
-                                        string strsAddress = item.Address != null && item.Address.Length > 2 ? item.Address.Substring(2, item.Address.Length - 2) : "0";
+                                        string hexNumber = item.Address != null && item.Address.Length > 2 ? item.Address.Substring(2, item.Address.Length - 2) : "0";
                                         try
                                         {
-                                            sItem.AddressNumber = Convert.ToInt32(strsAddress, 16);
+                                            sItem.AddressNumber = Convert.ToInt32(hexNumber, 16);
                                             sItem.Address = sItem.AddressType + sItem.AddressNumber.ToString("00000");
                                         }
                                         catch
@@ -168,14 +168,14 @@ namespace TeldaRel
                                 }
                                 else
                                 {
-                                    sItem.AddressType = txc;
-                                    if (txc == "X" || txc == "Y" || txc == "B" || txc == "W")
+                                    sItem.AddressType = firstLetter;
+                                    if (firstLetter == "X" || firstLetter == "Y" || firstLetter == "B" || firstLetter == "W")
                                     {
-                                        string strsAddress = item.Address != null && item.Address.Length > 1 ? item.Address.Substring(1, item.Address.Length - 1) : "0";
+                                        string hexNumber = item.Address != null && item.Address.Length > 1 ? item.Address.Substring(1, item.Address.Length - 1) : "0";
                                         try
                                         {
-                                            sItem.AddressNumber = Convert.ToInt32(strsAddress, 16);
-                                            sItem.Address = txc + sItem.AddressNumber.ToString("00000");
+                                            sItem.AddressNumber = Convert.ToInt32(hexNumber, 16);
+                                            sItem.Address = firstLetter + sItem.AddressNumber.ToString("00000");
                                         }
                                         catch
                                         {
@@ -263,10 +263,10 @@ namespace TeldaRel
                         }
                     }
 
-                    foreach (SubItem ssItem in ServerItems)
+                    foreach (SubItem loadedItem in ServerItems)
                     {
                         ArrayList array1 = new ArrayList();
-                        array1.Add(string.Format("Path:{0},Name:{1},Address:{2},PathSort:{3},ItemType:{4},ItemByte:{5},AddressType:{6},AddressNumber:{7},DataType:{8},SystemFlag:{9},Description:{10},DefaultReadFlag:{11}", ssItem.Path, ssItem.Name, ssItem.Address, ssItem.PathSort, ssItem.ItemType, ssItem.ItemByte, ssItem.AddressType, ssItem.AddressNumber, ssItem.DataType, ssItem.SystemFlag, ssItem.Description, ssItem.DefaultReadFlag));
+                        array1.Add(string.Format("Path:{0},Name:{1},Address:{2},PathSort:{3},ItemType:{4},ItemByte:{5},AddressType:{6},AddressNumber:{7},DataType:{8},SystemFlag:{9},Description:{10},DefaultReadFlag:{11}", loadedItem.Path, loadedItem.Name, loadedItem.Address, loadedItem.PathSort, loadedItem.ItemType, loadedItem.ItemByte, loadedItem.AddressType, loadedItem.AddressNumber, loadedItem.DataType, loadedItem.SystemFlag, loadedItem.Description, loadedItem.DefaultReadFlag));
                         Log.GetIns().WriteReadmeLog(array1, Log.LogType.TEST, "Items", ServerItem.Name);
                     }
                     ArrayList array2 = new ArrayList();
@@ -343,9 +343,9 @@ namespace TeldaRel
                         else
                         {
                             //2写
-                            StartItem = ServerItems.Where((Func<SubItem, bool>)(si => si.OperationFlag == 0 && !si.SystemFlag && si.WriteFlag)).OrderBy(si => si.AddressType).ThenBy(si => si.AddressNumber).FirstOrDefault();
+                            StartItem = ServerItems.Where(si => si.OperationFlag == 0 && !si.SystemFlag && si.WriteFlag).OrderBy(si => si.AddressType).ThenBy(si => si.AddressNumber).FirstOrDefault();
                             Operation.NetWork.NetCallback netCallBack = new Operation.NetWork.NetCallback();
-                            netCallBack.ItemValues = new System.Collections.Generic.List<SubItem>();
+                            netCallBack.ItemValues = new List<SubItem>();
                             // StartItem is the lowest pending write. Items without WriteFlag were
                             // set to OperationFlag 1 at the end of the read phase, so only writes
                             // queued by then take part.
@@ -356,9 +356,8 @@ namespace TeldaRel
                                     // Bit writes go as one random write: up to 94 pending points
                                     // of the same AddressType, in address order, with gaps
                                     // allowed. Points past 94 stay pending for the next batch.
-                                    foreach (SubItem WReadvalue in ServerItems.Where(iv=> iv.OperationFlag == 0 && !iv.SystemFlag && iv.WriteFlag && iv.AddressType == StartItem.AddressType).OrderBy(s=> s.AddressNumber))
+                                    foreach (SubItem item in ServerItems.Where(iv=> iv.OperationFlag == 0 && !iv.SystemFlag && iv.WriteFlag && iv.AddressType == StartItem.AddressType).OrderBy(s=> s.AddressNumber))
                                     {
-                                        SubItem item = WReadvalue;
                                         if (netCallBack.ItemValues.Count < 94)
                                         {
                                             SubItem aItem = new SubItem();
@@ -390,10 +389,9 @@ namespace TeldaRel
                                 else if (StartItem.ItemType == 1)
                                 {
                                     int AddressNumber = StartItem.AddressNumber;
-                                    foreach (SubItem WReadvalue in
-                                        ServerItems.Where((Func<SubItem, bool>)(iv => iv.OperationFlag == 0 && !iv.SystemFlag && iv.WriteFlag && iv.AddressType == StartItem.AddressType && iv.AddressNumber < (StartItem.AddressNumber + 64))).OrderBy(s => s.AddressNumber))
+                                    foreach (SubItem item in
+                                        ServerItems.Where(iv => iv.OperationFlag == 0 && !iv.SystemFlag && iv.WriteFlag && iv.AddressType == StartItem.AddressType && iv.AddressNumber < (StartItem.AddressNumber + 64)).OrderBy(s => s.AddressNumber))
                                     {
-                                        SubItem item = WReadvalue;
                                         // Word writes go as one block write, so only an unbroken
                                         // run from StartItem is taken, below
                                         // StartItem.AddressNumber + 64. The first gap ends the
@@ -519,12 +517,12 @@ namespace TeldaRel
                                 // read flag set.
                                 foreach (SubItem sItem in ServerItems.Where(rItem => rItem.OperationFlag == 0 && !rItem.SystemFlag && rItem.AddressType == netCallback.StartItem.AddressType).OrderBy(rItem => rItem.AddressType).ThenBy(rItem => rItem.AddressNumber))
                                 {
-                                    foreach (SubItem Value in listItem)
+                                    foreach (SubItem replyItem in listItem)
                                     {
-                                        if(sItem.AddressType == Value.AddressType && sItem.AddressNumber == Value.AddressNumber)
+                                        if(sItem.AddressType == replyItem.AddressType && sItem.AddressNumber == replyItem.AddressNumber)
                                         {
-                                            sItem.Value = Value.Value;
-                                            sItem.ReadValue = Value.Value;
+                                            sItem.Value = replyItem.Value;
+                                            sItem.ReadValue = replyItem.Value;
                                             // Clearing ReadFlag means an item without
                                             // DefaultReadFlag is read once, and only again after
                                             // ReadRun sets the flag.
@@ -538,18 +536,18 @@ namespace TeldaRel
                                             // of its words is still flagged for reading and this
                                             // is its highest PathSort word, so the value goes out
                                             // whole and once.
-                                            List<SubItem> rfvslist = ServerItems.Where(rfvsitem => rfvsitem.Path == sItem.Path).ToList();
-                                            if (rfvslist != null)
+                                            List<SubItem> pathItems = ServerItems.Where(pathItem => pathItem.Path == sItem.Path).ToList();
+                                            if (pathItems != null)
                                             {
-                                                if (rfvslist.Count == 1)
+                                                if (pathItems.Count == 1)
                                                 {
                                                     tmp.Path = sItem.Path; tmp.Name = sItem.Name;
-                                                    tmp.Value = Value.Value; tmp.ReadValue = Value.Value;
+                                                    tmp.Value = replyItem.Value; tmp.ReadValue = replyItem.Value;
                                                     lisstItems.Add(tmp);
                                                 }
-                                                else if (rfvslist.Where(rfvsitem => rfvsitem.ReadFlag).Count() == 0)
+                                                else if (pathItems.Where(pathItem => pathItem.ReadFlag).Count() == 0)
                                                 {
-                                                    int PathSort = rfvslist.Where(rsItem => rsItem.Path == sItem.Path).Max(pp => pp.PathSort);
+                                                    int PathSort = pathItems.Where(pathItem => pathItem.Path == sItem.Path).Max(pathItem => pathItem.PathSort);
                                                     if (sItem.PathSort == PathSort)
                                                     {
                                                         tmp.Path = sItem.Path; tmp.Name = sItem.Name;
@@ -557,12 +555,12 @@ namespace TeldaRel
                                                         // first. Example: D100 (PathSort 0) = "5678" and
                                                         // D101 (PathSort 1) = "1234" give "12345678", the
                                                         // same order WriteRun uses to split an INT32.
-                                                        tmp.Value = string.Join("", rfvslist.OrderByDescending(rsItem => rsItem.PathSort).Select(Itemvalue => Itemvalue.Value ?? ""));
-                                                        tmp.ReadValue = string.Join("", rfvslist.OrderByDescending(rsItem => rsItem.PathSort).Select(Itemvalue => Itemvalue.ReadValue ?? ""));
+                                                        tmp.Value = string.Join("", pathItems.OrderByDescending(pathItem => pathItem.PathSort).Select(pathItem => pathItem.Value ?? ""));
+                                                        tmp.ReadValue = string.Join("", pathItems.OrderByDescending(pathItem => pathItem.PathSort).Select(pathItem => pathItem.ReadValue ?? ""));
 
                                                         // Keeps one Path from being added twice for the same
                                                         // reply.
-                                                        if (lisstItems.Where(rsItem => rsItem.Path == sItem.Path).Count() == 0)
+                                                        if (lisstItems.Where(reported => reported.Path == sItem.Path).Count() == 0)
                                                         {
                                                             lisstItems.Add(tmp);
                                                         }
@@ -580,8 +578,8 @@ namespace TeldaRel
                                 // pending, so the write phase sees only queued writes. The count
                                 // after a write reply does not look at WriteFlag and relies on
                                 // this marking.
-                                int tmpssReadFlagCount = ServerItems.Where(rItem => rItem.OperationFlag == 0 && !rItem.SystemFlag && (rItem.DefaultReadFlag || rItem.ReadFlag)).Count();
-                                if (tmpssReadFlagCount > 0)
+                                int pendingCount = ServerItems.Where(rItem => rItem.OperationFlag == 0 && !rItem.SystemFlag && (rItem.DefaultReadFlag || rItem.ReadFlag)).Count();
+                                if (pendingCount > 0)
                                 {
 
                                 }
@@ -643,9 +641,9 @@ namespace TeldaRel
                                     lisstItems = new List<SubItem>();
                                     foreach (SubItem sItem in ServerItems.Where(wItem => wItem.OperationFlag == 0 && !wItem.SystemFlag && wItem.AddressType == netCallback.StartItem.AddressType).OrderBy(wItem => wItem.AddressType).ThenBy(wItem => wItem.AddressNumber))
                                     {
-                                        foreach (SubItem Value in listItem)
+                                        foreach (SubItem replyItem in listItem)
                                         {
-                                            if (sItem.AddressType == Value.AddressType && sItem.AddressNumber == Value.AddressNumber)
+                                            if (sItem.AddressType == replyItem.AddressType && sItem.AddressNumber == replyItem.AddressNumber)
                                             {
                                                 // Clearing WriteFlag keeps the item out of later
                                                 // write phases until WriteRun sets it again.
@@ -653,25 +651,25 @@ namespace TeldaRel
                                                 sItem.OperationFlag = 1;
                                                 SubItem tmp = new SubItem();
 
-                                                List<SubItem> rfvslist = ServerItems.Where(rfvsitem => rfvsitem.Path == sItem.Path).ToList();
-                                                if(rfvslist != null)
+                                                List<SubItem> pathItems = ServerItems.Where(pathItem => pathItem.Path == sItem.Path).ToList();
+                                                if(pathItems != null)
                                                 {
                                                     // A write confirmation carries only Path and Name. A
                                                     // multi-word Path is confirmed once, when none of
                                                     // its words still has WriteFlag set and this is its
                                                     // highest PathSort word.
-                                                    if (rfvslist.Count == 1)
+                                                    if (pathItems.Count == 1)
                                                     {
                                                         tmp.Path = sItem.Path; tmp.Name = sItem.Name;
                                                         lisstItems.Add(tmp);
                                                     }
-                                                    else if (rfvslist.Where(rfvsitem => rfvsitem.WriteFlag).Count() == 0)
+                                                    else if (pathItems.Where(pathItem => pathItem.WriteFlag).Count() == 0)
                                                     {
-                                                        int PathSort = rfvslist.Where(rsItem => rsItem.Path == sItem.Path).Max(pp => pp.PathSort);
+                                                        int PathSort = pathItems.Where(pathItem => pathItem.Path == sItem.Path).Max(pathItem => pathItem.PathSort);
                                                         if (sItem .PathSort == PathSort)
                                                         {
                                                             tmp.Path = sItem.Path; tmp.Name = sItem.Name;
-                                                            if (lisstItems.Where(rsItem => rsItem.Path == sItem.Path).Count() == 0)
+                                                            if (lisstItems.Where(reported => reported.Path == sItem.Path).Count() == 0)
                                                             {
                                                                 lisstItems.Add(tmp);
                                                             }
@@ -688,8 +686,8 @@ namespace TeldaRel
                                 // Counts every pending non-system item. It reaches zero only
                                 // because the end of the read phase marked items without WriteFlag
                                 // as done.
-                                int tmpssReadFlagCount = ServerItems.Where(wItem => wItem.OperationFlag == 0 && !wItem.SystemFlag).Count();
-                                if (tmpssReadFlagCount > 0)
+                                int pendingCount = ServerItems.Where(wItem => wItem.OperationFlag == 0 && !wItem.SystemFlag).Count();
+                                if (pendingCount > 0)
                                 {
 
                                 }
@@ -886,10 +884,10 @@ namespace TeldaRel
                                         int tmp = 0;
                                         bool isNum = int.TryParse((item.Value ?? "0").ToString(), out tmp);
 
-                                        bool tmpb = false;
-                                        bool isBoolean = bool.TryParse((item.Value ?? "false").ToString(), out tmpb);
+                                        bool boolValue = false;
+                                        bool.TryParse((item.Value ?? "false").ToString(), out boolValue);
                                         
-                                        sItem.WriteValue = (isNum ? (Convert.ToBoolean(tmp) ? 1 : 0) : (Convert.ToBoolean(tmpb) ? 1 : 0));
+                                        sItem.WriteValue = (isNum ? (Convert.ToBoolean(tmp) ? 1 : 0) : (boolValue ? 1 : 0));
                                         sItem.WriteFlag = true;
                                     }
                                     else
@@ -912,25 +910,25 @@ namespace TeldaRel
                                                     // words are written too; characters beyond the
                                                     // Path's word count are dropped.
                                                     // ASCIIEncoding turns non-ASCII characters into '?'.
-                                                    byte[] arryByte = new System.Text.ASCIIEncoding().GetBytes(strValue);
+                                                    byte[] asciiBytes = new System.Text.ASCIIEncoding().GetBytes(strValue);
                                                     System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                                                    for (int index = 0; index < arryByte.Length; index++)
+                                                    for (int index = 0; index < asciiBytes.Length; index++)
                                                     {
-                                                        stringBuilder.AppendFormat("{0:X2}", arryByte[index]);
+                                                        stringBuilder.AppendFormat("{0:X2}", asciiBytes[index]);
                                                     }
                                                     //wordSize 包含多少个word块
-                                                    Match[] matchString = Regex.Matches(stringBuilder.ToString().PadRight(ServerItems.Count(sItem1 => sItem1.Path == sItem.Path) * 4, '0'), string.Format(@"\w{1}{0}{2}", 4, "{", "}")).Cast<Match>().ToArray();
-                                                    List<SubItem> sslistItems = ServerItems.OrderBy(sItem1 => sItem1.PathSort).Where(sItem1 => sItem1.Path == sItem.Path).ToList();
-                                                    if (sslistItems != null)
+                                                    Match[] stringWords = Regex.Matches(stringBuilder.ToString().PadRight(ServerItems.Count(pathItem => pathItem.Path == sItem.Path) * 4, '0'), @"\w{4}").Cast<Match>().ToArray();
+                                                    List<SubItem> stringWordItems = ServerItems.OrderBy(pathItem => pathItem.PathSort).Where(pathItem => pathItem.Path == sItem.Path).ToList();
+                                                    if (stringWordItems != null)
                                                     {
-                                                        for (int sift = 0; sift < sslistItems.Count; sift++)
+                                                        for (int word = 0; word < stringWordItems.Count; word++)
                                                         {
-                                                            if (matchString.Count() > sift)
+                                                            if (stringWords.Count() > word)
                                                             {
                                                                 // WriteValue holds the Match itself, and
                                                                 // BuildWriteByte reads it through ToString.
-                                                                sslistItems[sift].WriteValue = matchString[sift];
-                                                                sslistItems[sift].WriteFlag = true;
+                                                                stringWordItems[word].WriteValue = stringWords[word];
+                                                                stringWordItems[word].WriteFlag = true;
                                                             }
                                                         }
                                                     }
@@ -942,30 +940,30 @@ namespace TeldaRel
                                                     // "12345678"; −1 → "FFFFFFFF".
                                                     string intString = int.TryParse((item.Value == null ?  "0" : item.Value.ToString()), out value) ? value.ToString("X8") : "00000000";
                                                     //wordSize 包含多少个word块
-                                                    Match[] matchInt = Regex.Matches(intString, string.Format(@"\w{1}{0}{2}", 4, "{", "}")).Cast<Match>().ToArray();
+                                                    Match[] intWords = Regex.Matches(intString, @"\w{4}").Cast<Match>().ToArray();
                                                     // Descending PathSort puts the high word in the
                                                     // highest PathSort item, the order
                                                     // Operation_Complete joins them in. Example: "1234"
                                                     // goes to PathSort 1 and "5678" to PathSort 0.
-                                                    List<SubItem> ssslistItems = ServerItems.OrderByDescending(sItem1 => sItem1.PathSort).Where(sItem1 => sItem1.Path == sItem.Path).ToList();
-                                                    if (ssslistItems != null)
+                                                    List<SubItem> intWordItems = ServerItems.OrderByDescending(pathItem => pathItem.PathSort).Where(pathItem => pathItem.Path == sItem.Path).ToList();
+                                                    if (intWordItems != null)
                                                     {
-                                                        for (int sift = 0; sift < ssslistItems.Count; sift++)
+                                                        for (int word = 0; word < intWordItems.Count; word++)
                                                         {
-                                                            if (matchInt.Count() > sift)
+                                                            if (intWords.Count() > word)
                                                             {
-                                                                ssslistItems[sift].WriteValue = matchInt[sift];
-                                                                ssslistItems[sift].WriteFlag = true;
+                                                                intWordItems[word].WriteValue = intWords[word];
+                                                                intWordItems[word].WriteFlag = true;
                                                             }
                                                         }
                                                     }
                                                     break;
                                                 case "INT16":
-                                                    short short1;
-                                                    bool short1flag = short.TryParse((item.Value == null ? "0" : item.Value.ToString()), out short1);
+                                                    short shortValue;
+                                                    bool isShort = short.TryParse((item.Value == null ? "0" : item.Value.ToString()), out shortValue);
                                                     // Four hex digits in two's complement, and only the
                                                     // PathSort 0 word is written. Example: −2 → "FFFE".
-                                                    sItem.WriteValue = short1flag ? short1.ToString("X4") : "0000";
+                                                    sItem.WriteValue = isShort ? shortValue.ToString("X4") : "0000";
                                                     sItem.WriteFlag = true;
                                                     break;
                                                 case "BOOLEAN":
