@@ -81,7 +81,7 @@ namespace TeldaRel.Tests
 
         #endregion
 
-        #region Jobs
+        #region 功能
 
         [Fact]
         public void LoadLogsNormalizedItemListAndSetsDeviceId()
@@ -155,7 +155,7 @@ namespace TeldaRel.Tests
 
         #endregion
 
-        #region Rules
+        #region 规则
 
         [Fact]
         public void WriteIsSentWhenNothingIsLeftToRead()
